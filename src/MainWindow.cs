@@ -173,6 +173,7 @@ namespace visualizer
             catch (IOException e)
             {
                 MessageBox.Show(e.ToString());
+                Environment.Exit(1);
                 return;
             }
             Data.startfield = new int[Data.SZ][];
