@@ -277,7 +277,7 @@ namespace visualizer
 
         private void nextmovebutton_Click(object sender, EventArgs e)
         {
-            if (Data.curmove != Data.moves.Count)
+            if (!t.Enabled && Data.curmove != Data.moves.Count)
             {
                 Data.curmove++;
                 curmovebox.Text = Convert.ToString(Data.curmove);
@@ -286,7 +286,7 @@ namespace visualizer
 
         private void prevmovebutton_Click(object sender, EventArgs e)
         {
-            if (Data.curmove != 0)
+            if (!t.Enabled && Data.curmove != 0)
             {
                 Data.curmove--;
                 curmovebox.Text = Convert.ToString(Data.curmove);
@@ -297,7 +297,7 @@ namespace visualizer
         {
             if (keyData == Keys.Left)
             {
-                if (Data.curmove != 0)
+                if (!t.Enabled && Data.curmove != 0)
                 {
                     Data.curmove--;
                     curmovebox.Text = Convert.ToString(Data.curmove);
@@ -307,7 +307,7 @@ namespace visualizer
             }
             if (keyData == Keys.Right)
             {
-                if (Data.curmove != Data.moves.Count)
+                if (!t.Enabled && Data.curmove != Data.moves.Count)
                 {
                     Data.curmove++;
                     curmovebox.Text = Convert.ToString(Data.curmove);

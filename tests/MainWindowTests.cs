@@ -44,6 +44,16 @@ namespace visualizer
             return (bool)m.Invoke(w, new object[] { new Message(), key });
         }
 
+        // Waits until the playback timer has played the last move and stopped.
+        static void PlayToTheEnd(MainWindow w)
+        {
+            var sw = Stopwatch.StartNew();
+            while (Text(w, "startstopbutton") == "Stop" && sw.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+            }
+        }
+
         [Fact]
         public void StartReadsTheLogAndDrawsTheBoard()
         {
@@ -76,11 +86,7 @@ namespace visualizer
             {
                 ((Button)w.Controls["startstopbutton"]).PerformClick();
                 Assert.Equal("Stop", Text(w, "startstopbutton"));
-                var sw = Stopwatch.StartNew();
-                while (Text(w, "startstopbutton") == "Stop" && sw.ElapsedMilliseconds < 10000)
-                {
-                    Application.DoEvents();
-                }
+                PlayToTheEnd(w);
                 Assert.Equal("Start", Text(w, "startstopbutton"));
                 Assert.Equal("4", Text(w, "curmovebox"));
                 Assert.Equal(1, Data.field[5][5]);
@@ -120,6 +126,14 @@ namespace visualizer
                 Assert.Equal("1", Text(w, "curmovebox"));
                 Assert.Equal(-1, Data.field[25][25]);
                 Assert.Equal(1, Data.field[4][5]);
+
+                // while the playback runs, the buttons neither skip nor replay a move
+                ((Button)w.Controls["startstopbutton"]).PerformClick();
+                next.PerformClick();
+                prev.PerformClick();
+                prev.PerformClick();
+                PlayToTheEnd(w);
+                Assert.Equal(new[] { 1, -1, 1000 }, new[] { Data.field[5][5], Data.field[25][24], Data.field[10][10] });
             }
         }
 
@@ -137,6 +151,15 @@ namespace visualizer
                 Key(w, Keys.Left);
                 Assert.Equal("3", Text(w, "curmovebox"));
                 Assert.Equal(0, Data.field[5][5]);
+
+                // while the playback runs, the keys neither replay nor skip a move
+                Jump(w, 2);
+                ((Button)w.Controls["startstopbutton"]).PerformClick();
+                Key(w, Keys.Left);
+                Key(w, Keys.Left);
+                Key(w, Keys.Right);
+                PlayToTheEnd(w);
+                Assert.Equal(new[] { 1, -1, 1000 }, new[] { Data.field[5][5], Data.field[25][24], Data.field[10][10] });
             }
         }
 
