@@ -66,17 +66,13 @@ namespace visualizer
                             aj = j;
                         }
 
-                        field[i][j] = (field[i][j] + pl);
+                        field[i][j] = field[i][j] + pl;
                     }
                 }
             }
             if (to == 0)
             {
                 field[ai][aj] = 0;
-            }
-            else
-            {
-                field[ai][aj] = field[ai][aj];
             }
         }
 
