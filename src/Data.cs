@@ -89,16 +89,16 @@ namespace visualizer
                 if (moves[curmove].player == 1) Find(1, ref ai, ref aj);
                 else Find(-1, ref ai, ref aj);
                 int direc;
-                int iii = 0;
+                int dirindex = 0;
                 for (direc = 0; direc < 4; direc++)
                 {
                     if (dir[direc] == moves[curmove].dir)
                     {
-                        iii = direc;
+                        dirindex = direc;
                     }
                 }
-                int i = ai + di[iii];
-                int j = aj + dj[iii];
+                int i = ai + di[dirindex];
+                int j = aj + dj[dirindex];
                 if (i < 0 || i >= SZ || j < 0 || j >= SZ)
                 {
 
